@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using DevExpress.CodeCentralExampleConverter;
 using System.IO;
 using System.Xml;
 

@@ -1,0 +1,7 @@
+namespace DevExpress.CodeCentral.Helpers {
+    public enum DXTechnology {
+        DXperience,
+        XAF,
+        Silverlight
+    }
+}

@@ -1,0 +1,5 @@
+namespace DevExpress.CodeCentral.Helpers {
+    public interface IAssemblyResolver {
+        string Resolve(string assemblyName, bool slApplication);
+    }
+}
