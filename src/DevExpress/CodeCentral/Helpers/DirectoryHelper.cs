@@ -74,7 +74,7 @@ namespace DevExpress.CodeCentral.Helpers {
                 foreach (string dir in dirs) {
                     if (!DirsEqual(dir, destFolder)) {
                         int length = srcFolder.Length;
-                        if (dir[length] == '\\') length++;
+                        if (dir[length] == Path.DirectorySeparatorChar) length++;
                         CopyFolder(dir, Path.Combine(destFolder, dir.Substring(length)), true);
                     }
                 }
