@@ -150,14 +150,15 @@ namespace DevExpress.CodeCentral {
 			CopyAssemblies(binFolders, assemblies);
 		}
 		void CorrectReferences() {
-			// Names are lower-cased, so the extension checks below need no case handling.
-			List<string> files = DirectoryHelper.GetLowerCaseFiles(SampleFolder);
+			List<string> files = DirectoryHelper.GetFiles(SampleFolder);
 			List<string> binFolders = EnsureBinFolders(files);
 			foreach(string file in files) {
-				if(file.EndsWith(".csproj") || file.EndsWith(".vbproj")) {
+				// The checks read the lower-cased name, so they need no case handling.
+				string name = file.ToLowerInvariant();
+				if(name.EndsWith(".csproj") || name.EndsWith(".vbproj")) {
 					UpdateHintPath(file);
 				}
-				if(file.EndsWith(".aspx") || file.EndsWith(".ascx") || file.EndsWith("web.config") || file.EndsWith(".skin")) {
+				if(name.EndsWith(".aspx") || name.EndsWith(".ascx") || name.EndsWith("web.config") || name.EndsWith(".skin")) {
 					// Every web file's assemblies are copied into every Bin folder, not only the
 					// one of its own project.
 					UpdateWebReferences(file, binFolders);
