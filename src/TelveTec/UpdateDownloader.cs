@@ -6,7 +6,6 @@ using TelveTec.Helpers;
 
 namespace TelveTec {
     public class UpdateDownloader {
-        const string DownloadUrl = "https://downloads.example/runner/TelveTec.exe";
         const string UpdateTempFileName = "TelveTec.exe.update";
 
         protected string BeforeUpdateFile { get { return Application.ExecutablePath + ".beforeUpdate"; } }
@@ -34,7 +33,7 @@ namespace TelveTec {
         }
         bool DownloadUpdate(string target) {
             using(DownloadForm form = new DownloadForm())
-                return form.Download(DownloadUrl, target) == DialogResult.OK;
+                return form.Download(Properties.Settings.Default.DownloadUrl, target) == DialogResult.OK;
         }
         void StartNewerRunner(string fileName, string[] args) {
             Process proc = new Process();
