@@ -41,30 +41,30 @@ namespace DevExpress.CodeCentral.Helpers {
         [DllImport("user32.dll")]
         static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
 
-        List<IntPtr> GetProcessWindows(Process process, bool owned) {
-            List<IntPtr> result = new List<IntPtr>();
+        /// <summary>
+        /// The first visible top-level window of the process that has an owner, or has none.
+        /// </summary>
+        IntPtr FindProcessWindow(Process process, bool owned) {
+            IntPtr result = IntPtr.Zero;
             EnumWindows(delegate(IntPtr hWnd, IntPtr lParam) {
                 uint processId;
                 GetWindowThreadProcessId(hWnd, out processId);
-                if(processId == process.Id && IsWindowVisible(hWnd) && (GetWindow(hWnd, GW_OWNER) != IntPtr.Zero) == owned)
-                    result.Add(hWnd);
+                if(processId == process.Id && IsWindowVisible(hWnd) && (GetWindow(hWnd, GW_OWNER) != IntPtr.Zero) == owned) {
+                    result = hWnd;
+                    return false;
+                }
                 return true;
             }, IntPtr.Zero);
             return result;
         }
-        /// <summary>
-        /// The visible top-level window of the process that no other window owns.
-        /// </summary>
         public IntPtr FindConverterMainWindow(Process process) {
-            List<IntPtr> windows = GetProcessWindows(process, false);
-            return windows.Count > 0 ? windows[0] : IntPtr.Zero;
+            return FindProcessWindow(process, false);
         }
         /// <summary>
-        /// A visible top-level window of the process that has an owner, such as a message box.
+        /// A dialog of the process, such as a message box, is owned by another window.
         /// </summary>
         public IntPtr FindModalWindow(Process process) {
-            List<IntPtr> windows = GetProcessWindows(process, true);
-            return windows.Count > 0 ? windows[0] : IntPtr.Zero;
+            return FindProcessWindow(process, true);
         }
         public List<IntPtr> GetChildWindows(IntPtr parent) {
             List<IntPtr> result = new List<IntPtr>();
