@@ -26,14 +26,14 @@ class ProjectConverter {
 			return 1;
 		}
 		Version version = new Version(FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion);
-		string major = Regex.Escape(version.Major + "." + version.Minor);
+		string major = version.Major + "." + version.Minor;
 		foreach(string pattern in Patterns) {
 			foreach(string file in Directory.GetFiles(folder, pattern, recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly)) {
 				string content = File.ReadAllText(file);
-				string result = Regex.Replace(content, @"(DevExpress(?:\.\w+)*?\.v)\d+\.\d+", "${1}" + version.Major + "." + version.Minor);
-				result = Regex.Replace(result, @"(DevExpress(?:\.\w+)*\.v" + major + @"(?:\.\w+)*,\s*Version=)[\d.]+", "${1}" + version);
+				string result = Regex.Replace(content, @"(DevExpress(?:\.\w+)*?\.v)\d+\.\d+", "${1}" + major);
+				result = Regex.Replace(result, @"(DevExpress(?:\.\w+)*\.v" + Regex.Escape(major) + @"(?:\.\w+)*,\s*Version=)[\d.]+", "${1}" + version);
 				if(token != null)
-					result = Regex.Replace(result, @"(DevExpress(?:\.\w+)*\.v" + major + @"[^""<>]*?PublicKeyToken=)\w+", "${1}" + token);
+					result = Regex.Replace(result, @"(DevExpress(?:\.\w+)*\.v" + Regex.Escape(major) + @"[^""<>]*?PublicKeyToken=)\w+", "${1}" + token);
 				if(result != content)
 					File.WriteAllText(file, result);
 			}
