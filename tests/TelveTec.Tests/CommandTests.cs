@@ -59,6 +59,18 @@ namespace TelveTec.Tests {
 			Assert.Equal(new[] { "9.3.5", "10.2.4" }, DXHelper.GetInstalledVersions(DXTechnology.DXperience));
 			Assert.Equal(new[] { "9.3.5", "10.2.4" }, DXHelper.GetInstalledVersions(DXTechnology.Silverlight));
 			Assert.Empty(DXHelper.GetInstalledVersions(DXTechnology.XAF));
+
+			// The 12.1 layout keeps the suite, XAF and Silverlight under one root.
+			string key121 = SuiteKey.Replace("Components", @"DXperience\v12.1");
+			try {
+				using(RegistryKey key = Registry.LocalMachine.CreateSubKey(key121))
+					key.SetValue("Build", "5");
+				Assert.Equal(new[] { "9.3.5", "10.2.4", "12.1.5" }, DXHelper.GetInstalledVersions(DXTechnology.DXperience));
+				Assert.Equal(new[] { "9.3.5", "10.2.4", "12.1.5" }, DXHelper.GetInstalledVersions(DXTechnology.Silverlight));
+				Assert.Equal(new[] { "12.1.5" }, DXHelper.GetInstalledVersions(DXTechnology.XAF));
+			} finally {
+				Registry.LocalMachine.DeleteSubKeyTree(key121);
+			}
 		}
 
 		[Fact]

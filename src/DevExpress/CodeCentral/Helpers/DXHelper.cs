@@ -133,13 +133,14 @@ namespace DevExpress.CodeCentral.Helpers {
         }
 
         /// <summary>
-        /// Only the 8.2 and 9.1 finders are asked. The 9.1 registry root also covers the 11.2
+        /// The 8.2, 9.1 and 12.1 finders are asked. The 9.1 registry root also covers the 11.2
         /// layout. After sorting, the list goes from lowest version to highest.
         /// </summary>
         public static List<string> GetInstalledVersions(DXTechnology technology) {
             var result = new List<string>();
             result.AddRange(Finder82.GetInstalledVersions(technology));
             result.AddRange(Finder91.GetInstalledVersions(technology));
+            result.AddRange(Finder121.GetInstalledVersions(technology));
             result.Sort(new ExampleVersionComparer());
             return result;
         }
