@@ -90,12 +90,6 @@ namespace DevExpress.CodeCentral.Helpers {
             result.AddRange(GetFiles(path, "*.vbproj"));
             return result;
         }
-        public static List<string> GetLowerCaseFiles(string path) {
-            List<string> result = GetFiles(path);
-            for (int i = 0; i < result.Count; i++)
-                result[i] = result[i].ToLowerInvariant();
-            return result;
-        }
         public static List<string> GetFiles(string path) {
             return GetFiles(path, "*");
         }
