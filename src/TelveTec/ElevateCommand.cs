@@ -7,7 +7,7 @@ using DevExpress.CodeCentral.Helpers;
 
 namespace TelveTec {
 	public class ElevateCommand : RunnerCommandBase {
-		private const int ElevateAbortedCode = unchecked((int)0x80004005); //E_FAIL
+		private const int ElevateAbortedCode = 1223; //ERROR_CANCELLED
 		string[] args;
 		public ElevateCommand(string[] args) {
 			this.args = args;
@@ -30,7 +30,7 @@ namespace TelveTec {
 			try {
 				process.Start();
 			} catch(System.ComponentModel.Win32Exception exc) {
-				if(exc.ErrorCode == ElevateAbortedCode)
+				if(exc.NativeErrorCode == ElevateAbortedCode)
 					return;
 				else
 					throw exc;

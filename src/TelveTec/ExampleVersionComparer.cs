@@ -7,7 +7,7 @@ namespace TelveTec {
 		#region IComparer<string> Members
 		public int Compare(string version1, string version2) {
 			if(string.IsNullOrEmpty(version1))
-				return -1;
+				return string.IsNullOrEmpty(version2) ? 0 : -1;
 			if(string.IsNullOrEmpty(version2))
 				return 1;
 			string[] parts1 = version1.Split('.');
@@ -23,7 +23,7 @@ namespace TelveTec {
 					return result;
 			}
 			if(parts2.Length != parts1.Length)
-				return parts2.Length > parts1.Length ? 1 : -1;
+				return parts1.Length > parts2.Length ? 1 : -1;
 			return 0;
 		}
 		#endregion

@@ -95,6 +95,9 @@ namespace TelveTec {
 			folderName = CorrectPathChars(folderName, Path.GetInvalidFileNameChars());
 
 			string targetFolder = Path.Combine(Path.Combine(Path.Combine(baseFolder, productName), version), folderName);
+			string rootPath = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			if(!Path.GetFullPath(targetFolder).StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
+				throw new Exception("The sample file names a folder outside the samples folder: " + targetFolder);
 			if(Directory.Exists(targetFolder))
 				if(MessageBox.Show("This sample will be unpacked to the \"" + targetFolder + "\" folder. This folder already exists and its content will be overwritten.\n" +
 					"Would you like to continue?", "Directory already exists", MessageBoxButtons.YesNo) == DialogResult.No)
@@ -172,11 +175,12 @@ namespace TelveTec {
 		}
 
 		private void OpenSolution(string sampleFolder, VisualStudioVersion versionToUse) {
-			Process process = new Process();
-			process.StartInfo.FileName = VisualStudioHelper.Active.GetDevEnvPath(versionToUse);
-            process.StartInfo.Arguments = "\"" + DirectoryHelper.FindSolutionFile(sampleFolder) +"\"";
-			process.StartInfo.Verb = "open";
-			process.Start();
+			using(Process process = new Process()) {
+				process.StartInfo.FileName = VisualStudioHelper.Active.GetDevEnvPath(versionToUse);
+				process.StartInfo.Arguments = "\"" + DirectoryHelper.FindSolutionFile(sampleFolder) +"\"";
+				process.StartInfo.Verb = "open";
+				process.Start();
+			}
 		}
 	}
 }

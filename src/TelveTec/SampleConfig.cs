@@ -38,6 +38,7 @@ namespace TelveTec {
 		}
 		public static SampleConfig LoadConfig(Stream stream, string currentAssemblyVersion) {
 			XmlDocument xml = new XmlDocument();
+			xml.XmlResolver = null;
 			xml.Load(stream);
 
 			SampleConfig config = new SampleConfig();
@@ -47,10 +48,10 @@ namespace TelveTec {
 						config.ExampleOid = new Guid(node.FirstChild.Value);
 						break;
 					case "ExampleID":
-						config.ExampleID = node.FirstChild.Value;
+						config.ExampleID = node.InnerText;
 						break;
 					case "Name":
-						config.Name = node.FirstChild.Value;
+						config.Name = node.InnerText;
 						break;
 					case "Description":
 						if(node.FirstChild == null || string.IsNullOrEmpty(node.FirstChild.Value))
@@ -58,7 +59,7 @@ namespace TelveTec {
 						config.Description = node.FirstChild.Value;
 						break;
 					case "ExampleUrl":
-						config.ExampleUrl = node.FirstChild.Value;
+						config.ExampleUrl = node.InnerText;
 						break;
 					case "SupportedVersions":
 						LoadSupportedVersions(config.SupportedVersions, node);
@@ -67,16 +68,16 @@ namespace TelveTec {
 						LoadSupportedIDEs(config.SupportedIDEs, node);
 						break;
 					case "ProductName":
-						config.ProductName = node.FirstChild.Value;
+						config.ProductName = node.InnerText;
 						break;
 					case "Technology":
 						config.Technology = (DXTechnology)Enum.Parse(typeof(DXTechnology), node.FirstChild.Value);
 						break;
 					case "RequiredExampleRunnerVersion":
-						config.RequiredExampleRunnerVersion = node.FirstChild.Value;
+						config.RequiredExampleRunnerVersion = node.InnerText;
 						break;
 					case "KeepNUnitTests":
-						if(!bool.TryParse(node.FirstChild.Value, out config.KeepNUnitTests))
+						if(!bool.TryParse(node.InnerText, out config.KeepNUnitTests))
 							config.KeepNUnitTests = false;
 						break;
 				}

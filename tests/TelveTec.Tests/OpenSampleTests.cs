@@ -87,6 +87,11 @@ namespace TelveTec.Tests {
 			Exception e = Assert.Throws<Exception>(() => RunnerCommandBase.CreateCommand(new[] { sample }).Execute());
 			Assert.Equal("The sample file contains an entry outside the target folder: ../../escaped.txt", e.Message);
 			Assert.False(File.Exists(Path.Combine(Installation.SamplesFolder, "WinForms", "10.2.4", "escaped.txt")));
+
+			sample = MakeSample("E667", null, "sample.config", config.Replace("E666", "E667").Replace(">WinForms<", ">../Outside<"), "a.txt", "x");
+			e = Assert.Throws<Exception>(() => RunnerCommandBase.CreateCommand(new[] { sample }).Execute());
+			Assert.StartsWith("The sample file names a folder outside the samples folder: ", e.Message);
+			Assert.False(Directory.Exists(Path.Combine(Installation.Folder, "Outside")));
 		}
 
 		[Fact]
@@ -97,6 +102,7 @@ namespace TelveTec.Tests {
 			Assert.Equal("10.2.4", DXHelper.GetInstalledVersion(new List<string>(), DXTechnology.DXperience));
 			Assert.Equal("10.2.4", DXHelper.GetInstalledAndNotSupportedVersion(new List<string> { "8.2.1", "10.2.5" }, DXTechnology.DXperience));
 			Assert.Equal("", DXHelper.GetInstalledAndNotSupportedVersion(new List<string> { "11.1.2" }, DXTechnology.DXperience));
+			Assert.Equal("10.2.4", DXHelper.GetInstalledAndNotSupportedVersion(new List<string> { "10.2" }, DXTechnology.DXperience));
 			Assert.Null(DXHelper.GetInstalledAndNotSupportedVersion(new List<string> { "8.2.1" }, DXTechnology.XAF));
 		}
 

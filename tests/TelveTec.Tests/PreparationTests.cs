@@ -1,18 +1,21 @@
 using System.IO;
+using System.Threading.Tasks;
 using DevExpress.CodeCentral.Helpers;
 using Xunit;
 
 namespace TelveTec.Tests {
 	public class PreparationTests {
 		[Fact]
-		public void TestsAreRemovedFromCSharpAndVBFilesAndProjects() {
+		public async Task TestsAreRemovedFromCSharpAndVBFilesAndProjects() {
 			string folder = Installation.TempFolder("tests-removal");
 			File.WriteAllText(Path.Combine(folder, "Code.cs"), "using NUnit.Framework;\nnamespace A {\n\tpublic class Code {\n\t\t[SetUp()]\n\t\tpublic void Init() { }\n\t}\n\t[NUnit.Framework.TestFixture]\n\tpublic class CodeTests {\n\t\tvoid T() { if(true) { Assert.IsTrue(true); } }\n\t}\n}\n");
 			File.WriteAllText(Path.Combine(folder, "Tests.vb"), "Imports NUnit.Framework\nNamespace A\n\t<TestFixture()> _\n\tPublic Class CodeTests\n\t\tSub T()\n\t\t\tAssert.AreEqual(1, 1)\n\t\tEnd Sub\n\tEnd Class\nEnd Namespace\n");
+			File.WriteAllText(Path.Combine(folder, "Note.cs"), "namespace A {\n\t/* Checked by hand:\n\t   Assert.IsTrue holds for every note */\n}\n");
 			File.WriteAllText(Path.Combine(folder, "A.vbproj"), "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup><Reference Include=\"nunit.framework, Version=2.4.8.0\" /><Reference Include=\"System\" />" +
 				"<Compile Include=\"Tests.vb\" /><Compile Include=\"Code.vb\" /></ItemGroup></Project>");
 
-			TestRemoveHelper.RemoveTests(folder);
+			Task removal = Task.Run(() => TestRemoveHelper.RemoveTests(folder));
+			Assert.Same(removal, await Task.WhenAny(removal, Task.Delay(10000)));
 
 			Assert.Equal("namespace A {\n\tpublic class Code {\n\t\tpublic void Init() { }\n\t}\n}\n", File.ReadAllText(Path.Combine(folder, "Code.cs")));
 			Assert.False(File.Exists(Path.Combine(folder, "Tests.vb")));
@@ -52,6 +55,7 @@ namespace TelveTec.Tests {
 
 			Assert.Contains("The folder to convert was not found", ProcessHelper.ConvertDirectory(Path.Combine(folder, "missing"), converter, null, null));
 			Assert.Equal("missing.exe doesn't exist.", ProcessHelper.ConvertDirectory(folder, "missing.exe", null, null));
+			Assert.StartsWith("Console project converter failed to exit withing 1 seconds.", ProcessHelper.ExecuteProjectConverterConsole("sleep", "10", 1));
 		}
 	}
 }

@@ -40,8 +40,8 @@ namespace DevExpress.CodeCentral {
             fullName = a.FullName;
             version = a.GetName().Version;
             AssemblyName[] refs = a.GetReferencedAssemblies();
-            // Capacity is preset to the reference count; calling Collect again appends to the list
-            // instead of replacing it.
+            // The list is refilled on every call, its capacity preset to the reference count.
+            references.Clear();
             References.Capacity = refs.Length;
             foreach (AssemblyName r in refs) {
                 references.Add(r.Name);

@@ -105,6 +105,7 @@ namespace DevExpress.CodeCentral {
 		}
 		void UpdateHintPath(string file) {
 			XmlDocument doc = new XmlDocument();
+			doc.XmlResolver = null;
 			doc.Load(file);
 			XmlNodeList lst = doc.DocumentElement.GetElementsByTagName("ItemGroup");
 			foreach(XmlNode group in lst) {

@@ -172,10 +172,11 @@ namespace TelveTec.Helpers {
 		#endregion
 
 		public string GetDevEnvPath(VisualStudioVersion version) {
-			RegistryKey key = OpenVSKey(version);
-			// Assumes the version is installed; OpenVSKey returns null otherwise and this throws.
-			string sInstallDir = (string)key.GetValue("InstallDir");
-			return GetDevEnvPath(sInstallDir);
+			using(RegistryKey key = OpenVSKey(version)) {
+				// Assumes the version is installed; OpenVSKey returns null otherwise and this throws.
+				string sInstallDir = (string)key.GetValue("InstallDir");
+				return GetDevEnvPath(sInstallDir);
+			}
 		}
 		string GetDevEnvPath(string installDir) {
 			return Path.Combine(installDir, "devenv.exe");

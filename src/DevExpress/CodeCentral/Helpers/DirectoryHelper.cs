@@ -82,10 +82,11 @@ namespace DevExpress.CodeCentral.Helpers {
         }
         public static string FindSolutionFile(string path) {
             List<string> solutions = GetFiles(path, "*.sln");
-            return solutions.Count > 0 ? solutions[0] : string.Empty;
+            return solutions != null && solutions.Count > 0 ? solutions[0] : string.Empty;
         }
         public static List<string> FindProjectFiles(string path) {
             List<string> result = new List<string>();
+            if (!Directory.Exists(path)) return result;
             result.AddRange(GetFiles(path, "*.csproj"));
             result.AddRange(GetFiles(path, "*.vbproj"));
             return result;

@@ -3,6 +3,7 @@ using System;
 using System.Text;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.ComponentModel;
 
@@ -84,13 +85,13 @@ namespace DevExpress.CodeCentral.Helpers {
             proc.StartInfo.Arguments = args;
             if(!proc.Start()) 
                 return "Console project converter (" + proc.StartInfo.FileName + ") was not started.";
-            string output = proc.StandardOutput.ReadToEnd();
+            Task<string> output = proc.StandardOutput.ReadToEndAsync();
             if(!proc.WaitForExit(timeout * 1000)) {
                 proc.Kill();
-                return "Console project converter failed to exit withing " + timeout + " seconds." + Environment.NewLine + output;
+                return "Console project converter failed to exit withing " + timeout + " seconds." + Environment.NewLine + output.Result;
             }
             if (proc.ExitCode != 0)
-                return output;
+                return output.Result;
             return string.Empty;
         }
         static bool WaitForConvertionComplete(IntPtr outputWindow, MainWindowFinder finder, int timeout, Process proc) {
@@ -157,6 +158,8 @@ namespace DevExpress.CodeCentral.Helpers {
             bool flag = proc.WaitForExit(timeOut * 1000);
             if (!flag)
                 proc.Kill();
+            else
+                proc.WaitForExit();
             output = outstring;
             errors = errorstring;
             return flag;

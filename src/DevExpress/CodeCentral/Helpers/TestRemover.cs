@@ -15,15 +15,18 @@ namespace DevExpress.CodeCentral.Helpers {
         protected string RemoveTestFixtures(string str, string fixtureAttribute, string openBracket, string closeBracket) {
             int pos = -1;
             string s = str;
-            // Searching restarts at pos + 1 on the text left after each removal, so a marker left
-            // in place, because no block was found, is not matched again in a loop.
+            // Searching restarts at pos + 1 on the text left after each removal. A marker with no
+            // block after it ends the search, since no later marker has one either.
             while(pos < (s.Length - 1) && (pos = s.IndexOf(fixtureAttribute, pos + 1)) >= 0) {
                 int lineBreak = TextFilesHelper.FindLineBreak(s, pos, false);
-                // When only whitespace separates the marker from the end of its line, removal
-                // starts on the next line, which keeps the marker line itself.
+                // When only whitespace stands between the start of its line and the marker,
+                // removal starts at the start of that line, taking the indentation too.
                 if(lineBreak > TextFilesHelper.FindNonEmptyChar(s, pos - 1, false))
                     pos = lineBreak + 1;
-                s = RemoveClassDefinition(s, pos, openBracket, closeBracket);
+                string removed = RemoveClassDefinition(s, pos, openBracket, closeBracket);
+                if(removed == s)
+                    break;
+                s = removed;
             }
             return s;
         }
