@@ -34,9 +34,9 @@ namespace TelveTec {
 				if(stream == null)
 					return null;
 
-				byte[] buffer4 = new byte[4];
-				stream.Read(buffer4, 0, 4);
-				int length = ((((buffer4[0] << 0x18) | (buffer4[1] << 0x10)) | (buffer4[2] << 8)) | buffer4[3]);
+				byte[] lengthBytes = new byte[4];
+				stream.Read(lengthBytes, 0, 4);
+				int length = (lengthBytes[0] << 24) | (lengthBytes[1] << 16) | (lengthBytes[2] << 8) | lengthBytes[3];
 				byte[] assemblyData = new byte[length];
 				using(DeflateStream deflate = new DeflateStream(stream, CompressionMode.Decompress))
 					deflate.Read(assemblyData, 0, assemblyData.Length);
