@@ -48,11 +48,11 @@ namespace DevExpress.CodeCentral.Helpers {
             MainWindowFinder finder = new MainWindowFinder();
             IntPtr handle = IntPtr.Zero;
             int time = 0;
-            int TIMEOUT = 50;
+            int interval = 50;
             while (time < timeout * 1000 && handle == IntPtr.Zero) {
                 handle = finder.FindConverterMainWindow(proc);
-                Thread.Sleep(TIMEOUT);
-                time += TIMEOUT;
+                Thread.Sleep(interval);
+                time += interval;
             }
             if(handle == IntPtr.Zero) {
                 proc.Kill();                
@@ -60,11 +60,10 @@ namespace DevExpress.CodeCentral.Helpers {
             }
             IntPtr outputWindow = IntPtr.Zero;
             time = 0;
-            TIMEOUT = 50;
             while(time < timeout * 1000 && outputWindow == IntPtr.Zero) {
                 outputWindow = FindOutputWindow(finder, handle);
-                Thread.Sleep(TIMEOUT);
-                time += TIMEOUT;
+                Thread.Sleep(interval);
+                time += interval;
             }
             if(outputWindow == IntPtr.Zero) {
                 proc.Kill();
@@ -96,15 +95,15 @@ namespace DevExpress.CodeCentral.Helpers {
         }
         static bool WaitForConvertionComplete(IntPtr outputWindow, MainWindowFinder finder, int timeout, Process proc) {
             int time = 0;
-            int TIMEOUT = 50;
+            int interval = 50;
             while (time < timeout * 1000) {
                 if (finder.GetWindowText(outputWindow).Contains("Conversion complete"))
                     return true;
                 IntPtr modal = finder.FindModalWindow(proc);
                 if (modal != IntPtr.Zero)
                     finder.CloseWindow(modal);
-                Thread.Sleep(TIMEOUT);
-                time += TIMEOUT;
+                Thread.Sleep(interval);
+                time += interval;
             }
             return false;
         }
@@ -155,14 +154,14 @@ namespace DevExpress.CodeCentral.Helpers {
             proc.BeginOutputReadLine();
             proc.BeginErrorReadLine();
 
-            bool flag = proc.WaitForExit(timeOut * 1000);
-            if (!flag)
+            bool exited = proc.WaitForExit(timeOut * 1000);
+            if (!exited)
                 proc.Kill();
             else
                 proc.WaitForExit();
             output = outstring;
             errors = errorstring;
-            return flag;
+            return exited;
         }
         public static string ConvertDirectory(string folder, string converterPath, string publicKeyToken, string xafVersion) {
             if (string.IsNullOrEmpty(folder)) 
