@@ -91,7 +91,6 @@ namespace TelveTec.Helpers {
 			get { return Environment.OSVersion.Version.Major >= 6; }
 		}
 
-		// Methods
 		public static void EnsureFileAssociationIsRegistered() {
 			using(RegistryKey key = EnsureSubKey(Registry.ClassesRoot, ".dxsample")) {
 				if((key.GetValue("") as string) != DxSampleRunnerKeyName)

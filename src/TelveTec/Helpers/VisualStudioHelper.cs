@@ -205,7 +205,7 @@ namespace TelveTec.Helpers {
 				return true;
 			} else {
 				// When false is returned this value is only a placeholder and must not be used.
-				versionToUse = VisualStudioVersion.VS2005; // stub
+				versionToUse = VisualStudioVersion.VS2005;
 				return false;
 			}
 		}
