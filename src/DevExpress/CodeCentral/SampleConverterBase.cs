@@ -51,8 +51,7 @@ namespace DevExpress.CodeCentral {
 
 		protected string GetAssemblyFromReferenceNode(XmlNode xmlNode) {
 			if(xmlNode.Attributes["Include"] == null) return String.Empty;
-			string assember = xmlNode.Attributes["Include"].Value;
-			return GetDllFromAssembly(assember);
+			return GetDllFromAssembly(xmlNode.Attributes["Include"].Value);
 		}
 		protected void SetAssemblyToReferenceNode(XmlNode xmlNode, string dllPath) {
 			if(xmlNode.Attributes["Include"] == null)

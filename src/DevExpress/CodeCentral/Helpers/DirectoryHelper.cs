@@ -25,8 +25,7 @@ namespace DevExpress.CodeCentral.Helpers {
             if (string.IsNullOrEmpty(path)) return;
             if (!Directory.Exists(path)) return;
             if (!string.IsNullOrEmpty(excludePath)) {
-                string temp = excludePath.TrimEnd('\\');
-                if (temp.Equals(path.TrimEnd('\\'), StringComparison.InvariantCultureIgnoreCase))
+                if (excludePath.TrimEnd('\\').Equals(path.TrimEnd('\\'), StringComparison.InvariantCultureIgnoreCase))
                     return;
             }
             ClearDirectory(path, excludePath);

@@ -182,8 +182,7 @@ h1 {{
             // "//def:Project/def:ItemGroup".
             string newPath = path.Replace("/", "/def:").Replace("/def:/def:", "//def:");
 
-            XmlNodeList nodes = doc.SelectNodes(newPath, nsmanager);
-            return nodes;
+            return doc.SelectNodes(newPath, nsmanager);
         }
     }
 }

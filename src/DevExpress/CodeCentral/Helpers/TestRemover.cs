@@ -87,8 +87,7 @@ namespace DevExpress.CodeCentral.Helpers {
             return res;
         }
         string RemoveAttributeVariants(string content, string fixtureAttribute, string openBracket, string closeBracket) {
-            string str = content;
-            str = RemoveTestFixtures(str, string.Format("[{0}]", fixtureAttribute), openBracket, closeBracket);
+            string str = RemoveTestFixtures(content, string.Format("[{0}]", fixtureAttribute), openBracket, closeBracket);
             str = RemoveTestFixtures(str, string.Format("[{0}()]", fixtureAttribute), openBracket, closeBracket);
             str = RemoveTestFixtures(str, string.Format("[NUnit.Framework.{0}]", fixtureAttribute), openBracket, closeBracket);
             str = RemoveTestFixtures(str, string.Format("[NUnit.Framework.{0}()]", fixtureAttribute), openBracket, closeBracket);
@@ -117,8 +116,7 @@ namespace DevExpress.CodeCentral.Helpers {
             return res;
         }
         string RemoveAttributeVariants(string content, string fixtureAttribute, string openBracket, string closeBracket) {
-            string str = content;
-            str = RemoveTestFixtures(str, string.Format("<{0}>", fixtureAttribute), openBracket, closeBracket);
+            string str = RemoveTestFixtures(content, string.Format("<{0}>", fixtureAttribute), openBracket, closeBracket);
             str = RemoveTestFixtures(str, string.Format("<{0}()>", fixtureAttribute), openBracket, closeBracket);
             str = RemoveTestFixtures(str, string.Format("<NUnit.Framework.{0}>", fixtureAttribute), openBracket, closeBracket);
             str = RemoveTestFixtures(str, string.Format("<NUnit.Framework.{0}()>", fixtureAttribute), openBracket, closeBracket);
@@ -210,8 +208,7 @@ namespace DevExpress.CodeCentral.Helpers {
             XmlNamespaceManager nsmanager = new XmlNamespaceManager(doc.NameTable);
             nsmanager.AddNamespace("def", doc.DocumentElement.NamespaceURI);
             string newPath = path.Replace("/", "/def:").Replace("/def:/def:", "//def:");
-            XmlNodeList nodes = doc.SelectNodes(newPath, nsmanager);
-            return nodes;
+            return doc.SelectNodes(newPath, nsmanager);
         }
     }
 }
