@@ -105,13 +105,13 @@ namespace TelveTec {
 			return targetFolder;
 		}
 
-		string CorrectPathChars(string p, char[] invalid) {
-			System.Text.StringBuilder result = new StringBuilder(p.Length);
-			for(int i = 0; i < p.Length; i++)
-				if(Array.IndexOf(invalid, p[i]) >= 0)
+		string CorrectPathChars(string name, char[] invalid) {
+			System.Text.StringBuilder result = new StringBuilder(name.Length);
+			for(int i = 0; i < name.Length; i++)
+				if(Array.IndexOf(invalid, name[i]) >= 0)
 					result.Append('_');
 				else
-					result.Append(p[i]);
+					result.Append(name[i]);
 			return result.ToString();
 		}
 

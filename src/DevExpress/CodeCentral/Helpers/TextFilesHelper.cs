@@ -64,14 +64,14 @@ namespace DevExpress.CodeCentral.Helpers {
 			for(int i = 0; i < lines.Length; i++) lines[i] = lines[i].Trim();
 			return lines;
 		}
-		public static string GetWrappedText(int lineWidth, string p) {
+		public static string GetWrappedText(int lineWidth, string text) {
 			int currentLineCount = 0;
 			int startIndex = 0;
 			StringBuilder sb = new StringBuilder();
 			// Greedy wrapping: a word that does not fit starts a new line, but a word longer than
 			// lineWidth is never split. Each word is followed by a space.
-			while(startIndex < p.Length) {
-				string nextWord = GetNextWord(p, ref startIndex);
+			while(startIndex < text.Length) {
+				string nextWord = GetNextWord(text, ref startIndex);
 				if(nextWord == null) break;
 				if(nextWord.Length > lineWidth - currentLineCount) {
 					sb.AppendLine();
