@@ -95,8 +95,7 @@ namespace TelveTec {
 			folderName = CorrectPathChars(folderName, Path.GetInvalidFileNameChars());
 
 			string targetFolder = Path.Combine(Path.Combine(Path.Combine(baseFolder, productName), version), folderName);
-			string rootPath = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-			if(!Path.GetFullPath(targetFolder).StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
+			if(!Path.GetFullPath(targetFolder).StartsWith(GetRootPath(baseFolder), StringComparison.OrdinalIgnoreCase))
 				throw new Exception("The sample file names a folder outside the samples folder: " + targetFolder);
 			if(Directory.Exists(targetFolder))
 				if(MessageBox.Show("This sample will be unpacked to the \"" + targetFolder + "\" folder. This folder already exists and its content will be overwritten.\n" +
@@ -126,9 +125,7 @@ namespace TelveTec {
 				else
 					Directory.CreateDirectory(targetFolder);
 
-				string rootPath = Path.GetFullPath(targetFolder);
-				if(!rootPath.EndsWith(Path.DirectorySeparatorChar.ToString()) && !rootPath.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
-					rootPath += Path.DirectorySeparatorChar;
+				string rootPath = GetRootPath(targetFolder);
 
 				for(int i = 0; i < zip.Count; i++) {
 					ZipEntry entry = zip[i];
@@ -151,6 +148,15 @@ namespace TelveTec {
 					}
 				}
 			}
+		}
+		/// <summary>
+		/// The full path of the folder ending in a separator: a path inside the folder starts with it.
+		/// </summary>
+		static string GetRootPath(string folder) {
+			string rootPath = Path.GetFullPath(folder);
+			if(!rootPath.EndsWith(Path.DirectorySeparatorChar.ToString()) && !rootPath.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
+				rootPath += Path.DirectorySeparatorChar;
+			return rootPath;
 		}
 		private string GetWarnDXIsNotInstalledMessage(SampleConfig config) {
 			StringBuilder messageBuilder = new StringBuilder();
