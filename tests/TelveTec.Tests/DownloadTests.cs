@@ -23,8 +23,10 @@ namespace TelveTec.Tests {
 				});
 				server.Start();
 				string target = Path.Combine(Installation.Folder, "TelveTec.exe.update");
-				using(DownloadForm form = new DownloadForm())
-					Assert.Equal(DialogResult.OK, form.Download("http://127.0.0.1:" + port + "/TelveTec.exe", target));
+				Installation.OnUIThread(delegate {
+					using(DownloadForm form = new DownloadForm())
+						Assert.Equal(DialogResult.OK, form.Download("http://127.0.0.1:" + port + "/TelveTec.exe", target));
+				});
 				server.Join();
 				Assert.Equal(content, File.ReadAllBytes(target));
 			}

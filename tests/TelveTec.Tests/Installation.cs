@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using TelveTec.Helpers;
 using Xunit;
 
@@ -26,6 +29,34 @@ namespace TelveTec.Tests {
 			RegistrationHelper.SamplesFolder = Path.Combine(Folder, "Samples");
 		}
 		public static string SamplesFolder { get { return RegistrationHelper.SamplesFolder; } }
+		/// <summary>
+		/// Mono's WinForms hands every posted callback (a download's progress and end) to the thread
+		/// that ran the process's first message loop, so each test that shows a form runs it on this
+		/// one thread, as the program runs all of its forms on its main thread.
+		/// </summary>
+		public static void OnUIThread(Action action) {
+			Exception error = null;
+			using(ManualResetEventSlim done = new ManualResetEventSlim()) {
+				uiWork.Add(delegate {
+					try { action(); } catch(Exception e) { error = e; } finally { done.Set(); }
+				});
+				done.Wait();
+			}
+			if(error != null)
+				ExceptionDispatchInfo.Capture(error).Throw();
+		}
+		static readonly BlockingCollection<Action> uiWork = StartUIThread();
+		static BlockingCollection<Action> StartUIThread() {
+			BlockingCollection<Action> work = new BlockingCollection<Action>();
+			Thread thread = new Thread(delegate() {
+				foreach(Action action in work.GetConsumingEnumerable())
+					action();
+			});
+			thread.IsBackground = true;
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			return work;
+		}
 		public static string TempFolder(string name) {
 			string path = Path.Combine(Folder, name);
 			if(Directory.Exists(path))

@@ -14,21 +14,23 @@ namespace TelveTec.Tests {
 				Directory.Delete(folder, true);
 			RunnerCommandBase command = RunnerCommandBase.CreateCommand(new string[0]);
 			Assert.IsType<PerformConfigurationCommand>(command);
-			using(Timer timer = new Timer()) {
-				timer.Interval = 100;
-				timer.Tick += delegate {
-					OptionsForm form = Application.OpenForms.OfType<OptionsForm>().FirstOrDefault();
-					if(form == null)
-						return;
-					timer.Stop();
-					ComboBox versions = (ComboBox)form.Controls["vsVersionList"];
-					Assert.Equal(new object[] { "Microsoft Visual Studio 2008", "Microsoft Visual Studio 2010" }, versions.Items.Cast<object>());
-					versions.SelectedIndex = 1;
-					form.AcceptButton.PerformClick();
-				};
-				timer.Start();
-				command.Execute();
-			}
+			Installation.OnUIThread(delegate {
+				using(Timer timer = new Timer()) {
+					timer.Interval = 100;
+					timer.Tick += delegate {
+						OptionsForm form = Application.OpenForms.OfType<OptionsForm>().FirstOrDefault();
+						if(form == null)
+							return;
+						timer.Stop();
+						ComboBox versions = (ComboBox)form.Controls["vsVersionList"];
+						Assert.Equal(new object[] { "Microsoft Visual Studio 2008", "Microsoft Visual Studio 2010" }, versions.Items.Cast<object>());
+						versions.SelectedIndex = 1;
+						form.AcceptButton.PerformClick();
+					};
+					timer.Start();
+					command.Execute();
+				}
+			});
 			Assert.True(Directory.Exists(folder));
 			using(RegistryKey key = Registry.ClassesRoot.OpenSubKey("dxsample_runner")) {
 				Assert.Equal(folder, key.GetValue("SamplesFolder"));
